@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Character : MonoBehaviour {
 
-	public enum STATE {RUNNING, JUMP_HOLD, JUMP_RELEASE};
+	public enum STATE {RUNNING, JUMP_HOLD, JUMP_RELEASE, NON_FUNCTIONAL};
 	public enum DEATH_TYPE {GENERIC, TRIPPING, FALLING, STILL, RED_BALL};
 
 	public GameObject pole;

@@ -156,6 +156,7 @@ public class GameServices : MonoBehaviour {
 
 	public static void LoadVideoAd (string adId)
 	{
+		Heyzap.HZIncentivizedAd.Fetch ();
 	}
 
 	public static void ShowVideoAd ()

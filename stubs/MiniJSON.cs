@@ -1,0 +1,40 @@
+// Stand-in for the MiniJSON parser: hands the text to System.Text.Json and returns plain values
+// (Dictionary<string, object>, List<object>, string, long, double, bool or null).
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace MiniJSON;
+
+public static class Json
+{
+    public static object Deserialize(string json)
+    {
+        if (json == null) return null;
+        try
+        {
+            using var doc = JsonDocument.Parse(json);
+            return Value(doc.RootElement);
+        }
+        catch (JsonException) { return null; }
+    }
+
+    static object Value(JsonElement e)
+    {
+        switch (e.ValueKind)
+        {
+            case JsonValueKind.Object:
+                var d = new Dictionary<string, object>();
+                foreach (var p in e.EnumerateObject()) d[p.Name] = Value(p.Value);
+                return d;
+            case JsonValueKind.Array:
+                var l = new List<object>();
+                foreach (var item in e.EnumerateArray()) l.Add(Value(item));
+                return l;
+            case JsonValueKind.String: return e.GetString();
+            case JsonValueKind.Number: return e.TryGetInt64(out var n) ? n : (object)e.GetDouble();
+            case JsonValueKind.True: return true;
+            case JsonValueKind.False: return false;
+            default: return null;
+        }
+    }
+}
