@@ -142,6 +142,7 @@ public class ContinuePanel : MonoBehaviour {
     {
         if(closeTimer == 0)
         {
+            openTimer = 0;
             this.gameObject.SetActive(false);
         }
     }

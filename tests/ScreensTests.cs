@@ -77,6 +77,18 @@ public class ContinuePanelTests : ScreensTest
 	}
 
 	[Fact]
+	public void PayTappedWhileThePanelStillGrowsLeavesItToOpenAtTheNextDeath()
+	{
+		Save("total coins", 1000);
+		StartRun();
+		GameController.instance.character.die("test death");
+		while (!Run("wait 1").Contains("continue panel")) { }
+		Assert.Contains("coins 950", Run("tap payButton"));
+		Run("wait 240");
+		Assert.Contains("continue panel (cost 100)", Die());
+	}
+
+	[Fact]
 	public void NoReadyVideoHidesTheWatchButton()
 	{
 		Launch();
