@@ -48,6 +48,19 @@ public abstract class GameTest : IDisposable
 		return Run("wait 240", "tap pressStartButton", "wait 60");
 	}
 
+	protected static void Save(string key, int value)
+	{
+		PlayerPrefs.SetInt(key, value);
+		PlayerPrefs.Save();
+	}
+
+	// ends the run as the game's death paths do (Character.die); the continue panel opens 80 fixed steps later
+	protected string Die()
+	{
+		GameController.instance.character.die("test death");
+		return Run("wait 100");
+	}
+
 	// a second launch of the game on the same saved data
 	protected void Relaunch(int seed = 1)
 	{

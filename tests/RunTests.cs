@@ -46,12 +46,6 @@ public class RunTests : GameTest
 
 	static string Sounds => string.Join(" ", SoundManager.instance.gameObject.GetComponents<AudioSource>().Where(a => a.clip != null).Select(a => a.clip.name));
 
-	static void Save(string key, int value)
-	{
-		PlayerPrefs.SetInt(key, value);
-		PlayerPrefs.Save();
-	}
-
 	[Fact]
 	public void ARunReadsTheChunksLaysOutTheLevelAndScoresEachPlatformPassed()
 	{

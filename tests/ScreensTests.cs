@@ -5,20 +5,7 @@ using Xunit;
 
 public abstract class ScreensTest : GameTest
 {
-	protected static void Save(string key, int value)
-	{
-		PlayerPrefs.SetInt(key, value);
-		PlayerPrefs.Save();
-	}
-
 	protected static bool Shown(string name) => Engine.Find(name) != null;
-
-	// ends the run as the game's death paths do (Character.die); the panel opens 80 fixed steps later
-	protected string Die()
-	{
-		GameController.instance.character.die("test death");
-		return Run("wait 100");
-	}
 
 	protected string ToEndScreen(int coins = 0)
 	{

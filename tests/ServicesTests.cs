@@ -63,12 +63,6 @@ public abstract class ServicesTest : GameTest
 		Run("wait 1");
 	}
 
-	protected static void Save(string key, int value)
-	{
-		PlayerPrefs.SetInt(key, value);
-		PlayerPrefs.Save();
-	}
-
 	// the runner drops below its platform (80 steps to the panel); back on the continue panel leads to the end screen
 	protected string EndGame()
 	{

@@ -5,16 +5,9 @@ using Xunit;
 
 public abstract class StoreRunTest : GameTest
 {
-	// ends the run as the game's death paths do (Character.die); the continue panel opens 80 steps later
-	protected string DieToContinuePanel()
-	{
-		GameController.instance.character.die("test death");
-		return Run("wait 100");
-	}
-
 	protected string DieToEndScreen()
 	{
-		DieToContinuePanel();
+		Die();
 		return Run("tap continueExitButton", "wait 60");
 	}
 
@@ -54,7 +47,7 @@ public class StoreTests : StoreRunTest
 	public void StoreOpensFromTheContinuePanelWithPricesBuysUnpaidAndGoesBackOrToTheTitle()
 	{
 		StartRun();
-		Assert.Contains("continue panel (cost 50)", DieToContinuePanel());
+		Assert.Contains("continue panel (cost 50)", Die());
 		Assert.Contains("| store |", Run("tap payButton"));
 		Assert.Equal(new[] { "1.99 $", "4.99 $", "9.99 $" }, new[] { 1, 2, 3 }.Select(i => Text("pack" + i + "Price").getStringValue()));
 		Assert.Contains("coins 0 | store", Run("tap pack1Button"));
@@ -88,7 +81,7 @@ public class PurchaseTests : StoreRunTest
 	{
 		StartRun();
 		com.ralnozo.unityplugins.Main.Paid = true;
-		DieToContinuePanel();
+		Die();
 		Run("tap payButton");
 		Assert.Contains("coins 1500 | store", Run("tap pack2Button"));
 		Assert.Equal(StoreMenu.tierQuantities["com.ralnozo.vault.buycoins2"], PlayerPrefs.GetInt("total coins"));
@@ -133,7 +126,7 @@ public class RewardedVideoTests : StoreRunTest
 	public void VideoWatchedMessageContinuesTheRun()
 	{
 		StartRun();
-		DieToContinuePanel();
+		Die();
 		// sent by the native ad side as a message
 		Engine.Find("IcentivizedAdListener").SendMessage("VideoWatched");
 		string status = Run("wait 1");
