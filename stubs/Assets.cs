@@ -8,24 +8,19 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+public enum FilterMode { Point = 0, Bilinear = 1 }
 
-public class Texture : Object
+public class Texture2D : Object
 {
-    public int width { get; protected set; }
-    public int height { get; protected set; }
+    public int width { get; }
+    public int height { get; }
     public FilterMode filterMode = FilterMode.Bilinear;
-}
-
-public class Texture2D : Texture
-{
     public Texture2D(int width, int height) { this.width = width; this.height = height; name = ""; }
 }
 
 public class Sprite : Object
 {
     public Bounds bounds { get; private set; }
-    public Sprite(string name = "sprite") : this(name, new Bounds(Vector3.zero, new Vector3(1, 1, 0))) { }
     public Sprite(string name, Bounds bounds) { this.name = name; this.bounds = bounds; }
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
     {
@@ -37,15 +32,13 @@ public class Sprite : Object
 
 public class AudioClip : Object
 {
-    public float length;
     public AudioClip(string name) { this.name = name; }
 }
 
 public class TextAsset : Object
 {
     public string text { get; }
-    public TextAsset(string text, string name = "") { this.text = text; this.name = name; }
-    public override string ToString() => text;
+    public TextAsset(string text, string name) { this.text = text; this.name = name; }
 }
 
 public static class Resources
@@ -92,7 +85,7 @@ public class Renderer : Component
 public class SpriteRenderer : Renderer
 {
     public Sprite sprite;
-    public Color color = Color.white;
+    public Color color = new Color(1, 1, 1, 1);
 }
 
 public class GUIText : Behaviour
@@ -115,7 +108,6 @@ public class AudioSource : Behaviour
 public class Camera : Behaviour
 {
     public float orthographicSize = 5f;
-    public bool orthographic = true;
 
     // The first active camera tagged MainCamera, else the first active camera.
     public static Camera main

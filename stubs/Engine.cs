@@ -25,16 +25,13 @@ public static class Engine
     static int suppressAwake;
     static int? pendingLoad;
     internal static double time, fixedTime;
-    internal static float frameDelta = 1f / 60f;
     internal static int frameCount;
-    internal static bool inFixed;
 
     sealed class Routine { public MonoBehaviour owner; public Stack<IEnumerator> stack = new(); public object wait; public int resumeFrame; public Coroutine handle = new Coroutine(); }
     sealed class Pending { public MonoBehaviour owner; public string method; public double due; }
 
     // ---- host API ----
     public static string SceneName { get; private set; }
-    public static int SceneIndex { get; private set; } = -1;
     public static IEnumerable<GameObject> Objects => objects.Where(o => !o.destroyed).ToArray();
     // Exceptions thrown by scripts: like Unity, they are reported (stderr) and the frame goes on.
     public static readonly List<Exception> Errors = new();
@@ -66,7 +63,7 @@ public static class Engine
         foreach (var go in objects.ToArray())
             if (!go.destroyed && !go.transform.root.gameObject.keep) Kill(go);
         Sweep();
-        SceneIndex = index; SceneName = scene.name;
+        SceneName = scene.name;
         building = true;
         try { scene.build?.Invoke(); }
         finally { building = false; }
@@ -77,16 +74,14 @@ public static class Engine
     public static void Step()
     {
         frameCount++;
-        frameDelta = 1f / 60f * Time.timeScale;
-        time += frameDelta;
+        time += 1f / 60f * Time.timeScale;
         RunStarts();
-        for (inFixed = true; Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= time + 1e-9; )
+        while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= time + 1e-9)
         {
             fixedTime += Time.fixedDeltaTime;
             foreach (var mb in scripts.ToArray()) if (Runs(mb)) Call(mb, "FixedUpdate");
             Physics2D.Step(Time.fixedDeltaTime);
         }
-        inFixed = false;
         foreach (var mb in scripts.ToArray()) if (Runs(mb)) Call(mb, "Update");
         RunRoutines();
         foreach (var p in invokes.ToArray())
@@ -110,8 +105,8 @@ public static class Engine
         objects.Clear(); scripts.Clear(); bodies.Clear(); colliders.Clear(); cameras.Clear();
         scenes.Clear(); toDestroy.Clear(); routines.Clear(); invokes.Clear(); Errors.Clear();
         building = false; suppressAwake = 0; pendingLoad = null;
-        time = fixedTime = 0; frameCount = 0; frameDelta = 1f / 60f; inFixed = false;
-        SceneName = null; SceneIndex = -1;
+        time = fixedTime = 0; frameCount = 0;
+        SceneName = null;
         Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
         Screen.width = 960; Screen.height = 640;
         Application.targetFrameRate = -1;

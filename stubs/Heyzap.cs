@@ -11,20 +11,20 @@ public static class HZIncentivizedAd
     internal static void ResetState() { listener = null; available = false; }
 
     public static void SetDisplayListener(AdDisplayListener l) => listener = l;
-    public static void Fetch(string tag = "default")
+    public static void Fetch()
     {
         available = true;
-        listener?.Invoke("available", tag);
+        listener?.Invoke("available", "default");
     }
-    public static bool IsAvailable(string tag = "default") => available;
+    public static bool IsAvailable() => available;
     // A ready ad is used up: the listener hears "show" and then "hide".
-    public static void Show(string tag = "default")
+    public static void Show()
     {
         if (!available) return;
         available = false;
         Console.WriteLine("Heyzap: rewarded video ad shown");
-        listener?.Invoke("show", tag);
-        listener?.Invoke("hide", tag);
+        listener?.Invoke("show", "default");
+        listener?.Invoke("hide", "default");
     }
 }
 
@@ -32,9 +32,9 @@ public static class HZVideoAd
 {
     static bool available;
     internal static void ResetState() => available = false;
-    public static void Fetch(string tag = "default") => available = true;
-    public static bool IsAvailable(string tag = "default") => available;
-    public static void Show(string tag = "default")
+    public static void Fetch() => available = true;
+    public static bool IsAvailable() => available;
+    public static void Show()
     {
         if (!available) return;
         available = false;
@@ -44,5 +44,5 @@ public static class HZVideoAd
 
 public static class HZInterstitialAd
 {
-    public static void Show(string tag = "default") => Console.WriteLine("Heyzap: interstitial ad shown");
+    public static void Show() => Console.WriteLine("Heyzap: interstitial ad shown");
 }

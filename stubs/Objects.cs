@@ -13,7 +13,6 @@ public class Object
     internal bool destroyed;
     string objectName;
     public virtual string name { get => objectName; set => objectName = value; }
-    public int GetInstanceID() => id;
 
     static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
     public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
@@ -21,7 +20,6 @@ public class Object
     public static implicit operator bool(Object o) => !Dead(o);
     public override bool Equals(object o) => o is Object u ? this == u : o == null && destroyed;
     public override int GetHashCode() => id;
-    public override string ToString() => name + " (" + GetType().FullName + ")";
 
     public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original);
     public static void Destroy(Object obj) => Engine.MarkDestroy(obj);
@@ -41,13 +39,12 @@ public sealed class GameObject : Object
     public Transform transform { get; }
 
     public GameObject() : this("New Game Object") { }
-    public GameObject(string name, params Type[] types)
+    public GameObject(string name)
     {
         this.name = name;
         transform = new Transform { owner = this };
         components.Add(transform);
         Engine.Register(this);
-        foreach (var t in types) AddComponent(t);
     }
 
     public GameObject gameObject => this;
@@ -102,10 +99,8 @@ public class Component : Object
     public GameObject gameObject => owner;
     public Transform transform => owner?.transform;
     public override string name { get => owner?.name; set { if (owner != null) owner.name = value; } }
-    public string tag { get => owner.tag; set => owner.tag = value; }
+    public string tag => owner.tag;
     public T GetComponent<T>() => owner.GetComponent<T>();
-    public Component GetComponent(Type type) => owner.GetComponent(type);
-    public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
 }
 
 public class Behaviour : Component
@@ -144,30 +139,29 @@ public class Transform : Component
         get => parentT == null ? lrot : parentT.rotation * lrot;
         set => lrot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
     }
-    public Vector3 eulerAngles => rotation.eulerAngles;
     public Vector3 lossyScale => parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale);
 
-    public Transform parent { get => parentT; set => SetParent(value, true); }
+    // Re-parenting keeps the world position, rotation and (as far as possible) scale.
+    public Transform parent
+    {
+        get => parentT;
+        set
+        {
+            if (ReferenceEquals(value, parentT)) return;
+            for (var t = value; t != null; t = t.parentT) if (ReferenceEquals(t, this)) return;
+            Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
+            parentT?.children.Remove(this);
+            parentT = value;
+            value?.children.Add(this);
+            rotation = wr; position = wp;
+            lscale = value == null ? ws : Div(ws, value.lossyScale);
+            Engine.HierarchyChanged(gameObject);
+        }
+    }
     public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
     public int childCount => children.Count;
     public Transform GetChild(int i) => children[i];
 
-    // Re-parenting keeps the world position, rotation and (as far as possible) scale.
-    public void SetParent(Transform p, bool worldPositionStays = true)
-    {
-        if (ReferenceEquals(p, parentT)) return;
-        for (var t = p; t != null; t = t.parentT) if (ReferenceEquals(t, this)) return;
-        Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
-        parentT?.children.Remove(this);
-        parentT = p;
-        p?.children.Add(this);
-        if (worldPositionStays)
-        {
-            rotation = wr; position = wp;
-            lscale = p == null ? ws : Div(ws, p.lossyScale);
-        }
-        Engine.HierarchyChanged(gameObject);
-    }
     internal void DetachRaw() { parentT?.children.Remove(this); parentT = null; }
     internal void AttachRaw(Transform p) { parentT = p; p.children.Add(this); }
 

@@ -7,29 +7,14 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum ForceMode2D { Force = 0, Impulse = 1 }
-
-public class PhysicsMaterial2D : Object
-{
-    public float friction = 0.4f;
-    public float bounciness;
-    public PhysicsMaterial2D() : this("") { }
-    public PhysicsMaterial2D(string name) { this.name = name; }
-}
+public class PhysicsMaterial2D : Object { }
 
 public class Rigidbody2D : Component
 {
     public Vector2 velocity;
     public float angularVelocity;
     public bool fixedAngle;
-    public bool isKinematic;
-    public float gravityScale = 1f;
-    public float mass = 1f;
-    public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-    {
-        float m = mass > 0 ? mass : 1f;
-        velocity += mode == ForceMode2D.Impulse ? force / m : force / m * Time.fixedDeltaTime;
-    }
+    public void AddForce(Vector2 force) => velocity += force * Time.fixedDeltaTime;
 }
 
 public abstract class Collider2D : Behaviour
@@ -102,10 +87,7 @@ public struct JointMotor2D
 
 public class HingeJoint2D : Behaviour
 {
-    public Rigidbody2D connectedBody;
-    public Vector2 anchor;
     public Vector2 connectedAnchor;
-    public bool enableCollision;
     public bool useMotor;
     public JointMotor2D motor;
 }
@@ -117,44 +99,28 @@ public struct ContactPoint2D
 
 public class Collision2D
 {
-    public Collider2D collider;
-    public Rigidbody2D rigidbody;
     public GameObject gameObject;
     public ContactPoint2D[] contacts;
     public Vector2 relativeVelocity;
 }
 
-public struct RaycastHit2D
-{
-    public Collider2D collider;
-    public Vector2 point;
-    public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
-}
+public struct RaycastHit2D { }
 
 public static class Physics2D
 {
-    public const int DefaultRaycastLayers = -5;
     static HashSet<(int, int)> touching = new();
     internal static void ResetContacts() => touching.Clear();
 
     static bool Live(Collider2D c) => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy;
 
     // The first live collider on a layer in the mask that the circle touches (triggers included).
-    public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+    public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask)
     {
         foreach (var c in Engine.colliders.ToArray())
             if (Live(c) && (layerMask & (1 << c.gameObject.layer)) != 0 && c.TouchesCircle(point, radius)) return c;
         return null;
     }
-    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => new RaycastHit2D();
-
-    static bool Jointed(Rigidbody2D a, Rigidbody2D b)
-    {
-        foreach (var (x, y) in new[] { (a, b), (b, a) })
-            foreach (var j in x.gameObject.GetComponents<HingeJoint2D>())
-                if (j.enabled && !j.enableCollision && ReferenceEquals(j.connectedBody, y)) return true;
-        return false;
-    }
+    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => new RaycastHit2D();
 
     internal static void Step(float dt)
     {
@@ -177,7 +143,6 @@ public static class Physics2D
                 if (ra == null && rbB == null) continue;
                 if (ra != null && ReferenceEquals(ra, rbB)) continue;
                 if (ba.min.x >= bb.max.x || bb.min.x >= ba.max.x || ba.min.y >= bb.max.y || bb.min.y >= ba.max.y) continue;
-                if (ra != null && rbB != null && Jointed(ra, rbB)) continue;
                 var key = (a.id, b.id);
                 now.Add(key);
                 events.Add((a, ra, b, rbB, ba, bb, !touching.Contains(key)));
@@ -198,7 +163,6 @@ public static class Physics2D
 
     static Collision2D Hit(Collider2D other, Rigidbody2D otherBody, Vector2 point, Vector2 relative) => new Collision2D
     {
-        collider = other, rigidbody = otherBody,
         gameObject = otherBody != null ? otherBody.gameObject : other.gameObject,
         contacts = new[] { new ContactPoint2D { point = point } },
         relativeVelocity = relative,

@@ -14,17 +14,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine;
 
-public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
-public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+public enum KeyCode { Escape = 27 }
+public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
 public static class Time
 {
     static float scale = 1f;
     public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
     public static float fixedDeltaTime { get; set; } = 0.02f;
-    public static float deltaTime => Engine.inFixed ? fixedDeltaTime : Engine.frameDelta;
-    public static float time => (float)(Engine.inFixed ? Engine.fixedTime : Engine.time);
-    public static int frameCount => Engine.frameCount;
 }
 
 public static class Screen
@@ -55,7 +52,7 @@ public static class Input
 
 public static class Application
 {
-    public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+    public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
     public static int targetFrameRate { get; set; } = -1;
     public static void LoadLevel(int index) => Engine.RequestLoad(index);
     public static void LoadLevel(string name) => Engine.RequestLoad(-1, name);
@@ -124,7 +121,7 @@ public static class PlayerPrefs
         value = e.value; return true;
     }
     public static int GetInt(string key, int defaultValue = 0) => TryGet(key, "int", out var v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-    public static string GetString(string key, string defaultValue = "") => TryGet(key, "string", out var v) ? v : defaultValue;
+    public static string GetString(string key) => TryGet(key, "string", out var v) ? v : "";
     public static void SetInt(string key, int value) => Data[key] = ("int", value.ToString(CultureInfo.InvariantCulture));
     public static void SetString(string key, string value) => Data[key] = ("string", value ?? "");
     public static bool HasKey(string key) => Data.ContainsKey(key);
@@ -137,7 +134,7 @@ public static class PlayerPrefs
 }
 
 // A real HTTP GET in the background; the scripts' coroutines wait for isDone.
-public class WWW : IDisposable
+public class WWW
 {
     static HttpClient client;
     static IWebProxy clientProxy;
@@ -194,11 +191,10 @@ public class WWW : IDisposable
         }
     }
     static int BigEndian(byte[] b, int i) => (b[i] << 24) | (b[i + 1] << 16) | (b[i + 2] << 8) | b[i + 3];
-    public void Dispose() { }
 }
 
 // Calls the public static method of that name on the C# class with the given full name.
-public class AndroidJavaClass : IDisposable
+public class AndroidJavaClass
 {
     readonly string className;
     readonly Type type;
@@ -228,6 +224,4 @@ public class AndroidJavaClass : IDisposable
         try { return m.Invoke(null, conv); }
         catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); throw; }
     }
-
-    public void Dispose() { }
 }
