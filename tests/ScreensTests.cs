@@ -1,4 +1,3 @@
-using System.Threading;
 using com.ralnozo.unityplugins;
 using UnityEngine;
 using Xunit;
@@ -117,12 +116,7 @@ public class EndScreenTests : ScreensTest
 		web.Serve("/dev/vault/admob_config.xml", "<ads><config><display>onEndScreen</display><start>0</start><frequency>1</frequency></config></ads>");
 		Save("total coins", 60);
 		Launch();
-		// the intro's request for the ad settings is answered on the web server's own time
-		for (int i = 0; i < 100 && !web.Requests.Exists(r => r.Contains("admob_config")); i++)
-		{
-			Thread.Sleep(20);
-		}
-		Thread.Sleep(300);
+		web.WaitFor("admob_config");
 		Run("wait 240", "tap pressStartButton", "wait 2660");
 		Assert.Contains("score 5 | best 5 | coins 60 | end screen", Run("tap continueExitButton", "wait 50"));
 		Assert.Equal(5, PlayerPrefs.GetInt("best score"));

@@ -50,16 +50,12 @@ public abstract class ServicesTest : GameTest
 		base.Dispose();
 	}
 
-	protected int Requests(string part)
-	{
-		lock (web.Requests) return web.Requests.Count(r => r.Contains(part));
-	}
+	protected int Requests(string part) => web.Count(part);
 
-	// the requests are real HTTP: wait till the server has had them, then a frame for the coroutines
+	// the replies in, then a frame for the coroutines
 	protected void Net(string part, int count)
 	{
-		SpinWait.SpinUntil(() => Requests(part) >= count, 5000);
-		Thread.Sleep(150);
+		web.WaitFor(part, count);
 		Run("wait 1");
 	}
 

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 public sealed class WebServer : IDisposable
@@ -20,6 +21,18 @@ public sealed class WebServer : IDisposable
 		listener.Start();
 		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
 		Task.Run(Serve);
+	}
+
+	public int Count(string part)
+	{
+		lock (Requests) return Requests.FindAll(r => r.Contains(part)).Count;
+	}
+
+	// the game's requests are real HTTP: waits till the server has had them and the replies are out
+	public void WaitFor(string part, int count = 1)
+	{
+		SpinWait.SpinUntil(() => Count(part) >= count, 5000);
+		Thread.Sleep(300);
 	}
 
 	public void Serve(string path, string text) => Serve(path, Encoding.UTF8.GetBytes(text));
