@@ -157,7 +157,7 @@ public class AdsManager : MonoBehaviour {
 						}else if(node.Name=="display"){
 							displayMode= node.InnerText=="onRestart"? AdsDisplayMode.OnRestart : AdsDisplayMode.OnEndScreen;
 							if(node.Attributes.GetNamedItem("delay")!=null){
-								delayBeforeDisplayingAd=float.Parse(node.Attributes.GetNamedItem("delay").Value);
+								delayBeforeDisplayingAd=float.Parse(node.Attributes.GetNamedItem("delay").Value,System.Globalization.CultureInfo.InvariantCulture);
 							}
 						}else if(node.Name=="enabled"){
 							enabled=node.InnerText=="true"? true : false;
@@ -179,7 +179,7 @@ public class AdsManager : MonoBehaviour {
 							}
 							freqMap.Add(session,int.Parse(node.InnerText));
 						}else if(node.Name=="interstitialBalance"){
-							InterstitialsVSVideoBalance=float.Parse(node.InnerText);
+							InterstitialsVSVideoBalance=float.Parse(node.InnerText,System.Globalization.CultureInfo.InvariantCulture);
 						}
 					}
 				}

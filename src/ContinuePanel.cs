@@ -14,6 +14,7 @@ public class ContinuePanel : MonoBehaviour {
     private int openTimer;
     private int closeTimer;
     private int paidContinues;
+    private int pricedContinues;
     private int cost = 50;
 
 	// Use this for initialization
@@ -108,9 +109,10 @@ public class ContinuePanel : MonoBehaviour {
             s.y = s.x;
             transform.localScale = s;
 
-            if(paidContinues > 0)
+            if(paidContinues > pricedContinues)
             {
                 cost *= 2;
+                pricedContinues = paidContinues;
             }
             if(cost > 400)
             {
@@ -132,6 +134,11 @@ public class ContinuePanel : MonoBehaviour {
             {
                 watchAdButton.gameObject.SetActive(false);
                 adUnavailableButton.SetActive(true);
+            }
+            else
+            {
+                watchAdButton.gameObject.SetActive(true);
+                adUnavailableButton.SetActive(false);
             }
 
             SoundManager.instance.playSound(SoundManager.instance.popupAudioClip, 0.8f);

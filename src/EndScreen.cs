@@ -800,6 +800,7 @@ public class EndScreen : MonoBehaviour
         this.characterMode = false;
         if (this.characterSelected != PlayerPrefs.GetInt("character"))
         {
+            this.oldCharacterSelected = this.characterSelected;
             this.characterSelected = PlayerPrefs.GetInt("character");
             this.stripXTarget = (float)(-(float)this.characterSelected) * 8f;
             this.characterChangePhase = EndScreen.PHASE.SHRINK;

@@ -87,6 +87,7 @@ public class Pole : MonoBehaviour {
                             angle -= 40;
                             Quaternion q = Quaternion.Euler(new Vector3(0, 0, angle));
                             this.transform.rotation = q;
+                            break;
                         }
                     }
                 }

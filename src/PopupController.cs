@@ -42,7 +42,7 @@ public class PopupController : MonoBehaviour {
 
 	
 			if (Input.GetMouseButtonDown(0)) {
-				fingerDown = true;
+				fingerDown = targetOpacity > 0;
 			}
 			
 			SpriteRenderer spr = closeButton.GetComponent<Renderer>() as SpriteRenderer;

@@ -6,6 +6,7 @@ public class RalnozoIntro : MonoBehaviour {
 	protected Sprite[] sprites;
 	
 	private int timer;
+	private bool tapped;
 	
 	void Start()
 	{
@@ -69,11 +70,20 @@ public class RalnozoIntro : MonoBehaviour {
 			Application.LoadLevel(1);
 		}
 		
-		if(Input.GetMouseButtonDown(0))
+		if(tapped)
 		{
 			Resources.UnloadUnusedAssets();
 			System.GC.Collect();
 			Application.LoadLevel(1);
+		}
+	}
+	
+	// a tap lasts one frame, and a frame may run no fixed step
+	private void Update ()
+	{
+		if(Input.GetMouseButtonDown(0))
+		{
+			tapped = true;
 		}
 	}
 }

@@ -189,10 +189,7 @@ public class SoundManager : MonoBehaviour {
 
         audioSources[indexSound].volume = v;
         audioSources[indexSound].clip = clip;
-        if (loop)
-        {
-            audioSources[indexSound].loop = loop;
-        }
+        audioSources[indexSound].loop = loop;
         audioSources[indexSound].Play();
 
         lastSoundPlayed = clip;

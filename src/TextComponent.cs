@@ -152,6 +152,8 @@ public class TextComponent : MonoBehaviour {
             }
         }
 
+        totalSize = total;
+
         setScale(1);
     }
 
@@ -298,7 +300,7 @@ public class TextComponent : MonoBehaviour {
             Vector3 scale = digits[i].transform.localScale;
             scale.x = s;
             scale.y = s;
-            transform.localScale = scale;
+            transform.localScale = Vector3.one;
 
             digits[i].transform.localScale = scale;
         }

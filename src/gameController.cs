@@ -349,6 +349,7 @@ public class GameController : MonoBehaviour
 				puffs[i].go.SetActive(false);
 			}
 		}
+		puffs.Clear();
 	}
 
 	void FixedUpdate()
@@ -716,7 +717,7 @@ public class GameController : MonoBehaviour
 			Achievements.report(Achievements.ACHIEVEMENTS.VAULT_SCORE_100);
 	}
 	
-	public void screenShake(float xValue, float yValue = -.2f)
+	public void screenShake(float xValue, float yValue = -1)
     {
 		screenShakeXValue = xValue;
 

@@ -121,11 +121,11 @@ public class CrossPromotion : MonoBehaviour {
 		xmlDoc.XmlResolver = null;
 		xmlDoc.LoadXml(data); // load the file.
 		XmlNodeList xmlCrossPromotion=xmlDoc.GetElementsByTagName("crossPromotion");
-		XmlNode crossPromotionNode=null;
+		XmlNode crossPromotionNode=xmlDoc.CreateElement("crossPromotion");
 		if(xmlCrossPromotion.Count>0){
 			crossPromotionNode=xmlCrossPromotion.Item(0);
 		}
-		// Any attribute missing from the root element leaves that field at its default.
+		// A missing root element, or any attribute missing from it, leaves that field at its default.
 		if(crossPromotionNode.Attributes.GetNamedItem("frequency")!=null){
 			frequency=int.Parse(crossPromotionNode.Attributes.GetNamedItem("frequency").Value);
 		}

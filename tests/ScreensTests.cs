@@ -75,7 +75,7 @@ public class ContinuePanelTests : ScreensTest
 	}
 
 	[Fact]
-	public void NoReadyVideoHidesTheWatchButton()
+	public void NoReadyVideoHidesTheWatchButtonTillOneIsReady()
 	{
 		Launch();
 		Run("wait 240");
@@ -85,6 +85,12 @@ public class ContinuePanelTests : ScreensTest
 		Assert.Contains("continue panel", Die());
 		Assert.True(Shown("adUnavailableButton"));
 		Assert.False(Shown("watchAdButton"));
+
+		Heyzap.HZIncentivizedAd.Fetch();
+		Run("tap payButton");
+		Assert.Contains("continue panel", Run("back", "wait 5"));
+		Assert.True(Shown("watchAdButton"));
+		Assert.False(Shown("adUnavailableButton"));
 	}
 }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -210,14 +211,19 @@ public class AdsTests : ServicesTest
 	[Fact]
 	public void OnRestartTheAdWaitsItsDelayAndTheEndScreenShowsNone()
 	{
-		Serve("<config><display delay=\"0.5\">onRestart</display><start>0</start><frequency>1</frequency></config>");
+		// the settings' numbers are read the same on a device whose decimal separator is a comma
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Serve("<config><display delay=\"0.5\">onRestart</display><start>0</start><frequency>1</frequency><interstitialBalance>0.001</interstitialBalance></config>");
 		Launch();
 		Net("admob", 1);
 		Run("wait 240", "tap pressStartButton", "wait 20");
 		Assert.Equal(0, Ads());
 		Run("wait 20");
 		Assert.Equal(1, Ads());
+		Assert.Contains("Heyzap: video ad shown", Log);
 		EndGame();
 		Assert.Equal(1, Ads());
+		CultureInfo.CurrentCulture = culture;
 	}
 }

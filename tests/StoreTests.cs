@@ -183,6 +183,14 @@ public class SoundTests : GameTest
 		sm.stopSound(sm.earthQuakeAudioClip);
 		Assert.False(quake.isPlaying);
 		Assert.Null(quake.clip);
+
+		// a looping sound's channel plays the next sounds once
+		sm.playSound(sm.unlockAudioClip, 0.8f, true);
+		foreach (AudioClip c in clips.Take(5))
+		{
+			sm.playSound(c);
+		}
+		Assert.All(channels, s => Assert.False(s.loop));
 	}
 
 	[Fact]
@@ -221,6 +229,7 @@ public class TextTests : StoreRunTest
 		price.setStringValue("9.$");
 		Sprite[] chars = GlobalSettings.instance.characterSprites;
 		Assert.Equal(new[] { chars[9], chars[36], chars[39] }, Sprites(price));
+		Assert.Equal(0.875f, price.getTotalSize(), 3);
 	}
 
 	[Theory]
