@@ -181,7 +181,7 @@ public class EndScreen : MonoBehaviour
         this.characterSelected = PlayerPrefs.GetInt("character");
         // Snaps the strip so the saved character is centered without a slide, e.g. index 2 gives x
         // = -16.
-        this.characterStrip.transform.localPosition = new Vector3((float)(-(float)this.characterSelected) * 8f, this.characterStrip.transform.localPosition.y, this.characterStrip.transform.localPosition.z);
+        this.characterStrip.transform.localPosition = new Vector3(-this.characterSelected * 8f, this.characterStrip.transform.localPosition.y, this.characterStrip.transform.localPosition.z);
         this.jungleBg.SetActive(false);
         this.circleScale = this.circle.transform.localScale;
         // Applies scale 3.5 before the first frame so the masks start from the large circle.
@@ -372,8 +372,8 @@ public class EndScreen : MonoBehaviour
     /// </summary>
     private void resetFunFair()
     {
-        SpriteRenderer component = this.funFair.GetComponent<SpriteRenderer>();
-        component.color = new Color(1f, 1f, 1f, 1f);
+        SpriteRenderer funFairSr = this.funFair.GetComponent<SpriteRenderer>();
+        funFairSr.color = new Color(1f, 1f, 1f, 1f);
         this.lockDebris1.transform.localPosition = new Vector3(0f, 0f, this.lockDebris1.transform.position.z);
         this.lockDebris2.transform.localPosition = new Vector3(0f, -1.7f, this.lockDebris2.transform.position.z);
         this.lockDebris1.SetActive(false);
@@ -384,9 +384,9 @@ public class EndScreen : MonoBehaviour
     {
         if (this.newSign.activeInHierarchy)
         {
-            SpriteRenderer component = this.newSign.GetComponent<SpriteRenderer>();
+            SpriteRenderer newSignSr = this.newSign.GetComponent<SpriteRenderer>();
             // Loops through 12 sprites, one per frame, e.g. timer 25 shows sprite 1.
-            component.sprite = this.newSignSprites[this.newSignTimer % 12];
+            newSignSr.sprite = this.newSignSprites[this.newSignTimer % 12];
             this.newSignTimer++;
             // The timer only goes up, so the sound plays once, 30 frames after the sign appears.
             if (this.newSignTimer == 30)
@@ -401,23 +401,23 @@ public class EndScreen : MonoBehaviour
         {
             if (this.unlockTimer <= 11)
             {
-                SpriteRenderer component2 = this.funFair.GetComponent<SpriteRenderer>();
-                component2.sprite = this.funFairSprites[this.unlockTimer - 1];
+                SpriteRenderer funFairSr = this.funFair.GetComponent<SpriteRenderer>();
+                funFairSr.sprite = this.funFairSprites[this.unlockTimer - 1];
                 if (this.unlockTimer == 7)
                 {
-                    component2.color = new Color(1f, 1f, 1f, 0.8f);
+                    funFairSr.color = new Color(1f, 1f, 1f, 0.8f);
                 }
                 if (this.unlockTimer == 8)
                 {
-                    component2.color = new Color(1f, 1f, 1f, 0.6f);
+                    funFairSr.color = new Color(1f, 1f, 1f, 0.6f);
                 }
                 if (this.unlockTimer == 9)
                 {
-                    component2.color = new Color(1f, 1f, 1f, 0.4f);
+                    funFairSr.color = new Color(1f, 1f, 1f, 0.4f);
                 }
                 if (this.unlockTimer == 10)
                 {
-                    component2.color = new Color(1f, 1f, 1f, 0.3f);
+                    funFairSr.color = new Color(1f, 1f, 1f, 0.3f);
                 }
             }
             else
@@ -461,40 +461,40 @@ public class EndScreen : MonoBehaviour
         }
         else if (this.characterBouncePhase == EndScreen.PHASE.GROW)
         {
-            Vector3 localScale2 = this.characters[this.characterSelected].transform.localScale;
+            Vector3 bounceScale = this.characters[this.characterSelected].transform.localScale;
             if (this.characterMode)
             {
-                localScale2.x += 0.05f;
+                bounceScale.x += 0.05f;
             }
             else
             {
-                localScale2.x += 0.08f;
+                bounceScale.x += 0.08f;
             }
-            if (localScale2.x > 1.2f)
+            if (bounceScale.x > 1.2f)
             {
                 this.characterBouncePhase = EndScreen.PHASE.SHRINK;
             }
-            localScale2.y = localScale2.x;
-            this.characters[this.characterSelected].transform.localScale = localScale2;
+            bounceScale.y = bounceScale.x;
+            this.characters[this.characterSelected].transform.localScale = bounceScale;
         }
         else if (this.characterBouncePhase == EndScreen.PHASE.SHRINK)
         {
-            Vector3 localScale3 = this.characters[this.characterSelected].transform.localScale;
+            Vector3 bounceScale = this.characters[this.characterSelected].transform.localScale;
             if (this.characterMode)
             {
-                localScale3.x -= 0.05f;
+                bounceScale.x -= 0.05f;
             }
             else
             {
-                localScale3.x -= 0.08f;
+                bounceScale.x -= 0.08f;
             }
-            if (localScale3.x < 1f)
+            if (bounceScale.x < 1f)
             {
-                localScale3.x = 1f;
+                bounceScale.x = 1f;
                 this.characterBouncePhase = EndScreen.PHASE.NONE;
             }
-            localScale3.y = localScale3.x;
-            this.characters[this.characterSelected].transform.localScale = localScale3;
+            bounceScale.y = bounceScale.x;
+            this.characters[this.characterSelected].transform.localScale = bounceScale;
         }
         // Buttons start sliding once the circle begins to grow. In normal mode the main buttons go
         // to their end positions and the character-mode buttons to their start positions;
@@ -553,32 +553,32 @@ public class EndScreen : MonoBehaviour
         if (this.characterChangePhase == EndScreen.PHASE.SHRINK)
         {
             this.cost.SetActive(false);
-            Vector3 localScale4 = this.characters[this.oldCharacterSelected].transform.localScale;
-            localScale4.x -= 0.04f;
-            if (localScale4.x < 0.8f)
+            Vector3 oldScale = this.characters[this.oldCharacterSelected].transform.localScale;
+            oldScale.x -= 0.04f;
+            if (oldScale.x < 0.8f)
             {
-                localScale4.x = 0.8f;
+                oldScale.x = 0.8f;
                 this.characters[this.oldCharacterSelected].GetComponent<SpriteRenderer>().sortingOrder = 1;
             }
-            localScale4.y = localScale4.x;
-            this.characters[this.oldCharacterSelected].transform.localScale = localScale4;
+            oldScale.y = oldScale.x;
+            this.characters[this.oldCharacterSelected].transform.localScale = oldScale;
             // An exact comparison works here because the value was clamped to exactly 0.8f just
             // above.
-            if (localScale4.x == 0.8f)
+            if (oldScale.x == 0.8f)
             {
                 // Each frame covers 1/1.6 of the remaining gap, capped at 1 unit. From x 0 to -8
                 // the strip moves 1 unit per frame until the gap is under 1.6, then 62.5% of what
                 // is left, and it snaps once within 0.05.
-                float num = (this.stripXTarget - this.characterStrip.transform.localPosition.x) / 1.6f;
-                if (num > 1f)
+                float step = (this.stripXTarget - this.characterStrip.transform.localPosition.x) / 1.6f;
+                if (step > 1f)
                 {
-                    num = 1f;
+                    step = 1f;
                 }
-                if (num < -1f)
+                if (step < -1f)
                 {
-                    num = -1f;
+                    step = -1f;
                 }
-                this.characterStrip.transform.localPosition += new Vector3(num, 0f, 0f);
+                this.characterStrip.transform.localPosition += new Vector3(step, 0f, 0f);
                 if (Mathf.Abs(this.stripXTarget - this.characterStrip.transform.localPosition.x) < 0.05f)
                 {
                     // On arrival the strip snaps and the old character returns to scale 1. The new
@@ -587,10 +587,10 @@ public class EndScreen : MonoBehaviour
                     this.characterStrip.transform.localPosition = new Vector3(this.stripXTarget, this.characterStrip.transform.localPosition.y, this.characterStrip.transform.localPosition.z);
                     this.characterBouncePhase = EndScreen.PHASE.GROW;
                     this.characterChangePhase = EndScreen.PHASE.NONE;
-                    localScale4 = this.characters[this.oldCharacterSelected].transform.localScale;
-                    localScale4.x = 1f;
-                    localScale4.y = 1f;
-                    this.characters[this.oldCharacterSelected].transform.localScale = localScale4;
+                    oldScale = this.characters[this.oldCharacterSelected].transform.localScale;
+                    oldScale.x = 1f;
+                    oldScale.y = 1f;
+                    this.characters[this.oldCharacterSelected].transform.localScale = oldScale;
                     this.characters[this.characterSelected].GetComponent<SpriteRenderer>().sortingOrder = 4;
                     this.updateLocks();
                     this.updateCost();
@@ -648,7 +648,7 @@ public class EndScreen : MonoBehaviour
                 // Report Character Unlocked achievement
                 Achievements.report(Achievements.ACHIEVEMENTS.VAULT_UNLOCK_A_CHARACTER);
                 // Checked after the new unlock is recorded, so the final purchase counts.
-                if (this.allCharacterSUnlocked()) { Achievements.report(Achievements.ACHIEVEMENTS.VAULT_UNLOCK_ALL_CHARACTERS); }
+                if (this.allCharactersUnlocked()) { Achievements.report(Achievements.ACHIEVEMENTS.VAULT_UNLOCK_ALL_CHARACTERS); }
                 SoundManager.instance.playSound(SoundManager.instance.unlockAudioClip, 1f, false);
                 GameServices.TrackEvent("Character Unlock", "unlocked", this.characterNames[this.characterSelected]);
             }
@@ -691,7 +691,7 @@ public class EndScreen : MonoBehaviour
             this.characterSelected++;
             // Example: moving from index 3 to 4 sets the target to -32, and the old index shrinks
             // first.
-            this.stripXTarget = (float)(-(float)this.characterSelected) * 8f;
+            this.stripXTarget = -this.characterSelected * 8f;
             this.characterChangePhase = EndScreen.PHASE.SHRINK;
             // Only unlocked characters are saved, so leaving character mode goes back to the last
             // unlocked one viewed.
@@ -711,7 +711,7 @@ public class EndScreen : MonoBehaviour
             }
             this.oldCharacterSelected = this.characterSelected;
             this.characterSelected--;
-            this.stripXTarget = (float)(-(float)this.characterSelected) * 8f;
+            this.stripXTarget = -this.characterSelected * 8f;
             this.characterChangePhase = EndScreen.PHASE.SHRINK;
             if (GameController.instance.characterUnlocked[this.characterSelected] == 1)
             {
@@ -747,23 +747,23 @@ public class EndScreen : MonoBehaviour
         {
             // Range(0, 2) with ints returns 0 or 1, picking one of two messages that include this
             // round's score.
-            int num = UnityEngine.Random.Range(0, 2);
-            if (num == 0) GameServices.SocialShareWithScreenshot("facebook", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
-            if (num == 1) GameServices.SocialShareWithScreenshot("facebook", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
+            int messageIndex = UnityEngine.Random.Range(0, 2);
+            if (messageIndex == 0) GameServices.SocialShareWithScreenshot("facebook", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
+            if (messageIndex == 1) GameServices.SocialShareWithScreenshot("facebook", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
         }
         if (this.twitterButton.isPressed())
         {
-            int num = UnityEngine.Random.Range(0, 2);
-            if (num == 0) GameServices.SocialShareWithScreenshot("twitter", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
-            if (num == 1) GameServices.SocialShareWithScreenshot("twitter", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
+            int messageIndex = UnityEngine.Random.Range(0, 2);
+            if (messageIndex == 0) GameServices.SocialShareWithScreenshot("twitter", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
+            if (messageIndex == 1) GameServices.SocialShareWithScreenshot("twitter", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
         }
         if (this.shareButton.isPressed())
         {
             // The share button posts the same messages to the same "facebook" target as the
             // facebook button.
-            int num = UnityEngine.Random.Range(0, 2);
-            if (num == 0) GameServices.SocialShareWithScreenshot("facebook", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
-            if (num == 1) GameServices.SocialShareWithScreenshot("facebook", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
+            int messageIndex = UnityEngine.Random.Range(0, 2);
+            if (messageIndex == 0) GameServices.SocialShareWithScreenshot("facebook", "Can anyone beat " + GameController.instance.scoreValue.ToString() + " at Vault? www.ralnozo.example #Ralnozo #Retro #Vault");
+            if (messageIndex == 1) GameServices.SocialShareWithScreenshot("facebook", "Just got " + GameController.instance.scoreValue.ToString() + " at Vault! www.ralnozo.example #Ralnozo #Retro #Vault");
         }
         if (this.noAdsButton.isPressed())
         {
@@ -802,7 +802,7 @@ public class EndScreen : MonoBehaviour
         {
             this.oldCharacterSelected = this.characterSelected;
             this.characterSelected = PlayerPrefs.GetInt("character");
-            this.stripXTarget = (float)(-(float)this.characterSelected) * 8f;
+            this.stripXTarget = -this.characterSelected * 8f;
             this.characterChangePhase = EndScreen.PHASE.SHRINK;
         }
         this.updateCharacterName();
@@ -815,43 +815,43 @@ public class EndScreen : MonoBehaviour
     /// </summary>
     private void moveButton(SimpleButton obj, Vector3 endPos)
     {
-        Vector3 a = endPos - obj.transform.localPosition;
-        a /= 2f;
-        if (a.magnitude > 0.8f)
+        Vector3 step = endPos - obj.transform.localPosition;
+        step /= 2f;
+        if (step.magnitude > 0.8f)
         {
-            a.Normalize();
-            a *= 0.8f;
+            step.Normalize();
+            step *= 0.8f;
         }
-        obj.transform.localPosition += a;
+        obj.transform.localPosition += step;
     }
 
     /// <summary>
     /// Scales the circle evenly and sizes the four masks around it from the same value. Example: s
-    /// = 1 gives num ≈ 8.06, left and right x ≈ 21.94, top y ≈ 15.52 and bottom y ≈ 12.53. Right
-    /// reuses the scale vector read from left.
+    /// = 1 gives circleSize ≈ 8.06, left and right x ≈ 21.94, top y ≈ 15.52 and bottom y ≈ 12.53.
+    /// Right reuses the scale vector read from left.
     /// </summary>
     private void setScale(float s)
     {
         this.circleScale.x = s;
         this.circleScale.y = s;
         this.circle.transform.localScale = this.circleScale;
-        float num = s / 16f * 129f;
-        Vector3 localScale = this.left.transform.localScale;
-        localScale.x = 30f - num;
-        this.left.transform.localScale = localScale;
-        this.right.transform.localScale = localScale;
-        Vector3 localScale2 = this.top.transform.localScale;
-        localScale2.y = (20f - num) * 1.3f;
-        this.top.transform.localScale = localScale2;
-        Vector3 localScale3 = this.bottom.transform.localScale;
-        localScale3.y = (20f - num) * 1.05f;
-        this.bottom.transform.localScale = localScale3;
+        float circleSize = s / 16f * 129f;
+        Vector3 sideScale = this.left.transform.localScale;
+        sideScale.x = 30f - circleSize;
+        this.left.transform.localScale = sideScale;
+        this.right.transform.localScale = sideScale;
+        Vector3 topScale = this.top.transform.localScale;
+        topScale.y = (20f - circleSize) * 1.3f;
+        this.top.transform.localScale = topScale;
+        Vector3 bottomScale = this.bottom.transform.localScale;
+        bottomScale.y = (20f - circleSize) * 1.05f;
+        this.bottom.transform.localScale = bottomScale;
     }
 
     /// <summary>
     /// True only when every index, including 0, is marked 1.
     /// </summary>
-    private bool allCharacterSUnlocked()
+    private bool allCharactersUnlocked()
     {
         for (int i = 0; i < this.characterNames.Length; i++)
         {
