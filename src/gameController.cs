@@ -79,7 +79,7 @@ public class GameController : MonoBehaviour
 	protected float screenShakeYValue = 0;
 
 	//trees
-	private const int TOTAL_TREES = 3;
+	private const int TREES_PER_TYPE = 3;
 	private List<GameObject> trees = new List<GameObject>();
 	public GameObject[] frontTreePref;
 	private GameObject[] treePool = new GameObject[15];
@@ -205,15 +205,15 @@ public class GameController : MonoBehaviour
 			designPlatform();        
         }
 
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < PLATFORMS_AHEAD; i++)
         {
 			platforms[i].launchBuild(true);
         }
 
 		//create tree pool
-		for (int i = 0; i < 15; i++)
+		for (int i = 0; i < treePool.Length; i++)
         {
-			int type = i / TOTAL_TREES;
+			int type = i / TREES_PER_TYPE;
 			GameObject tree = (GameObject)Instantiate(GameController.instance.frontTreePref[type]);
 			tree.transform.position = new Vector3(-20, 0, -5);
 			treePool[i] = tree;
@@ -278,7 +278,7 @@ public class GameController : MonoBehaviour
 
 	GameObject createTree(int type, Vector3 pos)
     {
-		for (int i = type * TOTAL_TREES; i < type * TOTAL_TREES + TOTAL_TREES; i++)
+		for (int i = type * TREES_PER_TYPE; i < type * TREES_PER_TYPE + TREES_PER_TYPE; i++)
         {
 			if (!treePool[i].activeInHierarchy)
             {
@@ -886,8 +886,7 @@ public class GameController : MonoBehaviour
 			{
 			platform.storeTile("rightside_A", size - 1, 0, 1, 1);
 			}
-			int[] pattern1 = { 2, 1, 1, 2, 1, 1 };
-			pattern = pattern1;
+			pattern = new int[] { 2, 1, 1, 2, 1, 1 };
 			//generate tiles up right
 		}
 		if (terrainVar == 1)
@@ -908,8 +907,7 @@ public class GameController : MonoBehaviour
 			{
 			platform.storeTile("rightside_B", size - 1, 0, 1, 1);
 			}
-			int[] pattern1 = { 1, 1, 1, 2, 1, 1, 1 };
-			pattern = pattern1;
+			pattern = new int[] { 1, 1, 1, 2, 1, 1, 1 };
 			//generate tiles up right
 		}
 		if (terrainVar == 2)
@@ -930,8 +928,7 @@ public class GameController : MonoBehaviour
 			{
 			platform.storeTile("rightside_C", size - 1, 0, 1, 1);
 			}
-			int[] pattern1 = { 1, 2, 2, 1, 1, 1 };
-			pattern = pattern1;
+			pattern = new int[] { 1, 2, 2, 1, 1, 1 };
 			//generate tiles up right
 		}
 		
