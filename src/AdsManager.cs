@@ -33,7 +33,7 @@ public class AdsManager : MonoBehaviour {
 
 	protected int endOfGameCount;
 
-	protected bool enabled=true;
+	protected bool adsEnabled=true;
 	protected int frequency = 3;
 	protected int startThreshold = 2;
 
@@ -160,7 +160,7 @@ public class AdsManager : MonoBehaviour {
 								delayBeforeDisplayingAd=float.Parse(node.Attributes.GetNamedItem("delay").Value,System.Globalization.CultureInfo.InvariantCulture);
 							}
 						}else if(node.Name=="enabled"){
-							enabled=node.InnerText=="true"? true : false;
+							adsEnabled=node.InnerText=="true"? true : false;
 						}else if(node.Name=="useAppleAds"){
 							useAppleAds=node.InnerText=="true" ? true : false;
 						}else if(node.Name=="start"){
@@ -282,7 +282,7 @@ public class AdsManager : MonoBehaviour {
 		}
 		// Ads are off when the stored purchase flag is the string true or when the config disabled
 		// them.
-		return removed || !enabled;
+		return removed || !adsEnabled;
 	}
 
 	public bool ShouldWaitForAds(){
