@@ -293,10 +293,10 @@ public class Character : MonoBehaviour {
 		
 		if(deadTimer>0){
 			if(GameController.instance.characterSelected==4){
-				float zDistRedBallAng = pole.transform.rotation.eulerAngles.z*Mathf.PI/180.0f + Mathf.PI/2.0f;
-				deathBlade.transform.position = pole.transform.position +new Vector3(Mathf.Cos(zDistRedBallAng)*4.3f, Mathf.Sin(zDistRedBallAng)*4.3f, 0);
-				Quaternion rotationRedBall = Quaternion.Euler(new Vector3(0,0,pole.transform.rotation.eulerAngles.z+90));
-				deathBlade.transform.rotation = rotationRedBall;
+				float bladeAngle = pole.transform.rotation.eulerAngles.z*Mathf.PI/180.0f + Mathf.PI/2.0f;
+				deathBlade.transform.position = pole.transform.position +new Vector3(Mathf.Cos(bladeAngle)*4.3f, Mathf.Sin(bladeAngle)*4.3f, 0);
+				Quaternion bladeRotation = Quaternion.Euler(new Vector3(0,0,pole.transform.rotation.eulerAngles.z+90));
+				deathBlade.transform.rotation = bladeRotation;
 			}
 			return;
 		}
@@ -396,13 +396,13 @@ public class Character : MonoBehaviour {
 		if(GameController.instance.characterSelected==4){
 			if(state == STATE.JUMP_HOLD ){
 				deathBlade.transform.position = softGraphics[4].transform.position;
-				Quaternion rotationRedBall = Quaternion.Euler(new Vector3(0,0,softGraphics[4].transform.rotation.eulerAngles.z+90));
-				deathBlade.transform.rotation = rotationRedBall;
+				Quaternion bladeRotation = Quaternion.Euler(new Vector3(0,0,softGraphics[4].transform.rotation.eulerAngles.z+90));
+				deathBlade.transform.rotation = bladeRotation;
 			} else {
-				float zDistRedBallAng = pole.transform.rotation.eulerAngles.z*Mathf.PI/180.0f + Mathf.PI/2.0f;
-				deathBlade.transform.position = pole.transform.position +new Vector3(Mathf.Cos(zDistRedBallAng)*4.3f, Mathf.Sin(zDistRedBallAng)*4.3f, 0);
-				Quaternion rotationRedBall = Quaternion.Euler(new Vector3(0,0,pole.transform.rotation.eulerAngles.z+90));
-				deathBlade.transform.rotation = rotationRedBall;
+				float bladeAngle = pole.transform.rotation.eulerAngles.z*Mathf.PI/180.0f + Mathf.PI/2.0f;
+				deathBlade.transform.position = pole.transform.position +new Vector3(Mathf.Cos(bladeAngle)*4.3f, Mathf.Sin(bladeAngle)*4.3f, 0);
+				Quaternion bladeRotation = Quaternion.Euler(new Vector3(0,0,pole.transform.rotation.eulerAngles.z+90));
+				deathBlade.transform.rotation = bladeRotation;
 			}
 		}
 		Quaternion rotationhand = Quaternion.Euler(new Vector3(0,0,angle*180f/Mathf.PI+90));

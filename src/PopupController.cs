@@ -77,12 +77,12 @@ public class PopupController : MonoBehaviour {
 		SetOverlayColor(new Color(0,0,0,0.6f));
 		
 		Texture2D tex = CrossPromotion.instance.popupAd.image;
-		SpriteRenderer sprite = GetComponent<Renderer>() as SpriteRenderer;
+		SpriteRenderer background = GetComponent<Renderer>() as SpriteRenderer;
 		tex.filterMode = FilterMode.Point;
-		sprite.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f,0.5f), 16);
+		background.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f,0.5f), 16);
 		
 		BoxCollider2D bc = gameObject.AddComponent<BoxCollider2D>();
-		bc.size = new Vector2 ( sprite.sprite.bounds.size.x , sprite.sprite.bounds.size.y );
+		bc.size = new Vector2 ( background.sprite.bounds.size.x , background.sprite.bounds.size.y );
 		
 		opacity = 0;
 		targetOpacity = 1;
